@@ -30,6 +30,12 @@ namespace Velvirex.SyncSide
         private bool _isRunning;
 
         /// <summary>
+        /// Starts SendToFTP every UploadTimerInMinutes. SendToFTP logs a failure before it
+        /// rethrows, so the tick drops the exception rather than end the host's process.
+        /// </summary>
+        private readonly System.Threading.Timer _uploadTimer;
+
+        /// <summary>
         /// All settings and locations come from shared state in Common, so they must be loaded
         /// before this class is constructed.
         /// </summary>
@@ -46,6 +52,17 @@ namespace Velvirex.SyncSide
         public ClientAccess()
         {
             DataAccess = new MoveItDataAccess(Settings);
+            var interval = TimeSpan.FromMinutes(Settings.UploadTimerInMinutes);
+            _uploadTimer = new System.Threading.Timer(state =>
+            {
+                try
+                {
+                    SendToFTP(state);
+                }
+                catch
+                {
+                }
+            }, null, interval, interval);
         }
 
         public bool TestOrderContainsPatient => false;
@@ -387,6 +404,9 @@ namespace Velvirex.SyncSide
                             File.Move(file, errorFile);
                         }
                     }
+
+                    // A pass that sent nothing leaves nothing more to send.
+                    if (sent == 0) break;
                 }
             }
             catch (Exception ex)

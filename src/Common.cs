@@ -67,11 +67,13 @@ namespace Velvirex.SyncSide
         {
             get
             {
-                // CodeBase is a URI. GetDirectoryName leaves a "file:\" prefix on it, which the
-                // next lines strip to give a plain local path.
+                // CodeBase is a URI. GetDirectoryName leaves a "file:\" prefix on it on Windows and
+                // "file:/" on Unix, which the next lines strip to give a plain local path; a Unix
+                // path keeps its leading "/".
                 var codeBase = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
                 var path = Path.GetDirectoryName(codeBase);
                 if (path.StartsWith(@"file:\")) path = path.Substring(6);
+                else if (path.StartsWith("file:/")) path = path.Substring(5);
                 return path;
             }
         }
