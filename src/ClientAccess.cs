@@ -360,13 +360,14 @@ namespace Velvirex.SyncSide
                     var sent = 0;
                     foreach (var file in files)
                     {
-                        // Each .Order file is JSON and must contain a "key" entry. It becomes part
-                        // of the upload name.
-                        var jo = JSON.LoadFromFile<Dictionary<string, dynamic>>(file);
-                        string key =jo["key"].ToString();
-                        var newFile = CreateSendingFileName(key);
+                        string newFile = null;
                         try
                         {
+                            // Each .Order file is JSON and must contain a "key" entry. It becomes
+                            // part of the upload name.
+                            var jo = JSON.LoadFromFile<Dictionary<string, dynamic>>(file);
+                            string key =jo["key"].ToString();
+                            newFile = CreateSendingFileName(key);
                             // The upload goes from a reshaped copy under the sending name. The
                             // .Order file is only deleted after the server accepts it.
                             StripNotNeeded(jo);
@@ -383,13 +384,13 @@ namespace Velvirex.SyncSide
                         }
                         catch (Exception ex)
                         {
-                            // When the server is offline, the local files are deleted and the
-                            // whole run is aborted, not just this file.
+                            // When the server is offline, the upload copy is deleted, the order
+                            // is kept for the next run, and the whole run is aborted, not just
+                            // this file.
                             var rs = IsOnline();
                             if (!rs.IsGood)
                             {
-                                File.Delete(file);
-                                File.Delete(newFile);
+                                if (newFile != null) File.Delete(newFile);
                                 throw new Exception("FTP Offline with the following:\n\tError: " + rs.Message +
                                                     "\n\tStack:CientAccess.SendToFtp\n" + ex.ToString());
                             }

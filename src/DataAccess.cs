@@ -55,6 +55,8 @@ namespace Velvirex.SyncSide
 
         public MoveItDataAccess(string connection, string user, string pass)
         {
+            // The folder names still come from the plug-in's settings.
+            Settings = Common.Settings;
             ConnectionString = connection;
             UserName = user;
             UserPass = TK5Cryptography.DecodeString(pass);
@@ -301,13 +303,12 @@ namespace Velvirex.SyncSide
         }
 
         /// <summary>
-        /// The call to DeleteAsync is not awaited, so this method returns before the server
-        /// confirms the deletion.
+        /// Waits for the server to confirm the deletion, and throws when it fails.
         /// </summary>
         public void DeleteFile(string serviceJournalKey)
         {
             IsOnline(true);
-            Api.DeleteAsync("files/" + serviceJournalKey);
+            Api.DeleteAsync("files/" + serviceJournalKey).GetAwaiter().GetResult();
         }
 
         private string GetFolderId(string folderName)
@@ -317,9 +318,10 @@ namespace Velvirex.SyncSide
 
             // otherwise look it up
             var fi = GetFolderListing();
-            // The match is a case-insensitive substring test on the full path. The first folder
-            // whose path contains the name wins, so "In" would also match "/Home/Inbox".
-            var dbItem = fi.Items.FirstOrDefault(x => x.path.ToLower().Contains(folderName.ToLower()));
+            // The match ignores case and takes the first folder whose path ends with the name as
+            // whole path parts, so "In" matches "/Home/In" but not "/Home/Inbox", and a name that
+            // starts with "/" is a full path.
+            var dbItem = fi.Items.FirstOrDefault(x => ("/" + x.path.ToLower()).EndsWith("/" + folderName.ToLower()));
             if (dbItem == null) return null;
             // TryAdd keeps any entry already stored under the same name, and the value is then
             // read back from the cache.
@@ -354,13 +356,20 @@ namespace Velvirex.SyncSide
         private MoveItFolderListing GetFolderListing()
         {
             IsOnline(true);
-            return Api.GetAsync<MoveItFolderListing>("folders").GetAwaiter().GetResult();
+            var listing = Api.GetAsync<MoveItFolderListing>("folders").GetAwaiter().GetResult();
+            // The later pages are read too, so a listing longer than one page is whole.
+            for (var page = 2; page <= listing.Paging.totalPages; page++)
+                listing.Items.AddRange(Api.GetAsync<MoveItFolderListing>("folders?page=" + page).GetAwaiter().GetResult().Items);
+            return listing;
         }
 
         private MoveItFileListing GetFileListing(string folderId)
         {
             IsOnline(true);
-            return Api.GetAsync<MoveItFileListing>("folders/" + folderId + "/files").GetAwaiter().GetResult();
+            var listing = Api.GetAsync<MoveItFileListing>("folders/" + folderId + "/files").GetAwaiter().GetResult();
+            for (var page = 2; page <= listing.Paging.totalPages; page++)
+                listing.Items.AddRange(Api.GetAsync<MoveItFileListing>("folders/" + folderId + "/files?page=" + page).GetAwaiter().GetResult().Items);
+            return listing;
         }
 
         private bool MoveFile(string fileId, string destinationFolderId)
@@ -400,7 +409,7 @@ namespace Velvirex.SyncSide
         }
 
         /// <summary>
-        /// Looks up a file id by exact name, ignoring case, within a single listing. Returns an
+        /// Looks up a file id by exact name, ignoring case, within the folder's listing. Returns an
         /// empty string, not null, when no file matches.
         /// </summary>
         private string GetFileId(string folderID, string fileName)
@@ -409,7 +418,7 @@ namespace Velvirex.SyncSide
 
             fileName = fileName.ToLower();
 
-            var fi = Api.GetAsync<MoveItFileListing>("folders/" + folderID + "/files").GetAwaiter().GetResult();
+            var fi = GetFileListing(folderID);
             foreach (var item in fi.Items)
             {
 

@@ -125,9 +125,7 @@ namespace Velvirex.SyncSide
                 var handle = ftp.OpenDir(InboxFolder);
                 if (!ftp.LastMethodSuccess) throw new Exception(ftp.LastErrorText);
 
-                // The first ReadDir result is discarded, so only the entries from the second read
-                // are processed.
-                var leaderDir = ftp.ReadDir(handle);
+                // One ReadDir call returns the whole listing.
                 var dir = ftp.ReadDir(handle);
                 if (!ftp.LastMethodSuccess) throw new Exception(ftp.LastErrorText);
 

@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http.HttpResults;
 public class MoveItServer
 {
     private const int TokenSeconds = 1200;
+    private const int PerPage = 25;
 
     private readonly string _root;
     private readonly string _user;
@@ -52,8 +53,8 @@ public class MoveItServer
 
         var api = app.MapGroup("/api/v1");
         api.MapPost("/token", async (HttpRequest request) => server.Token(await request.ReadFormAsync()));
-        api.MapGet("/folders", () => server.ListFolders());
-        api.MapGet("/folders/{id}/files", (string id) => server.ListFiles(id));
+        api.MapGet("/folders", (int? page, int? perPage) => server.ListFolders(page ?? 1, perPage ?? PerPage));
+        api.MapGet("/folders/{id}/files", (string id, int? page, int? perPage) => server.ListFiles(id, page ?? 1, perPage ?? PerPage));
         api.MapPost("/folders/{id}/files", async (string id, HttpRequest request) => await server.Upload(id, request));
         api.MapPost("/files/{id}/move", (string id, MoveRequest move) => server.Move(id, move?.DestinationFolderId));
         api.MapGet("/files/{id}/download", (string id) => server.Download(id));
@@ -96,23 +97,23 @@ public class MoveItServer
         return Results.Json(new { access_token = token, token_type = "bearer", expires_in = TokenSeconds, refresh_token = Guid.NewGuid().ToString("N") });
     }
 
-    private IResult ListFolders()
+    private IResult ListFolders(int page, int perPage)
     {
         lock (_lock)
         {
             var folders = Directory.EnumerateDirectories(_root, "*", SearchOption.AllDirectories).OrderBy(d => d, StringComparer.Ordinal).Select(FolderRecord).ToList();
-            return Listing(folders);
+            return Listing(folders, page, perPage);
         }
     }
 
-    private IResult ListFiles(string folderId)
+    private IResult ListFiles(string folderId, int page, int perPage)
     {
         lock (_lock)
         {
             var folder = FolderPath(folderId);
             if (folder == null) return Error(404, "Folder " + folderId + " was not found.");
             var files = Directory.EnumerateFiles(folder).OrderBy(f => f, StringComparer.Ordinal).Select(FileRecord).ToList();
-            return Listing(files);
+            return Listing(files, page, perPage);
         }
     }
 
@@ -179,12 +180,16 @@ public class MoveItServer
         }
     }
 
-    private static IResult Listing<T>(List<T> items)
+    /// <summary>
+    /// One page of a listing: perPage items (25 unless asked), counting pages from 1.
+    /// </summary>
+    private static IResult Listing<T>(List<T> items, int page, int perPage)
     {
+        perPage = Math.Max(perPage, 1);
         return Results.Json(new
         {
-            items,
-            paging = new { page = 1, perPage = items.Count, totalItems = items.Count, totalPages = 1 },
+            items = items.Skip((Math.Max(page, 1) - 1) * perPage).Take(perPage),
+            paging = new { page, perPage, totalItems = items.Count, totalPages = (items.Count + perPage - 1) / perPage },
             sorting = new[] { new { sortField = "path", sortDirection = "asc" } }
         });
     }

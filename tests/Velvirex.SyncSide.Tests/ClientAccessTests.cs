@@ -54,11 +54,12 @@ public class ClientAccessTests
     }
 
     [Fact]
-    public async Task SendToFTP_UploadsQueuedOrdersAndSetsAsideABadOne()
+    public async Task SendToFTP_UploadsQueuedOrdersAndSetsAsideBadOnes()
     {
         File.WriteAllText(Path.Combine(Common.OutboxLocation, "a.Order"), "{\"key\":\"Q1\",\"facilityLimsId\":\"F1\",\"v9Tests\":\"T1\",\"patientDrugs\":[]}");
         File.WriteAllText(Path.Combine(Common.OutboxLocation, "b.Pending"), "{\"key\":\"Q2\",\"facilityLimsId\":\"F2\",\"v9Tests\":\"T2\"}");
         File.WriteAllText(Path.Combine(Common.OutboxLocation, "c.Order"), "{\"key\":\"Q3\",\"v9Tests\":\"T3\"}");
+        File.WriteAllText(Path.Combine(Common.OutboxLocation, "d.Order"), "{\"facilityLimsId\":\"F4\",\"v9Tests\":\"T4\"}");
 
         var send = Task.Run(new UploadingClientAccess().Send);
         Assert.Same(send, await Task.WhenAny(send, Task.Delay(TimeSpan.FromSeconds(30))));
@@ -68,8 +69,9 @@ public class ClientAccessTests
         Assert.Equal(new[] { "F1", "F2" }, sent.Select(o => (string)o["facilityClientKey"]));
         Assert.Equal(new[] { "T1", "T2" }, sent.Select(o => (string)o["testsSelected"]));
         Assert.Null(sent[0]["patientDrugs"]);
-        Assert.Equal(new[] { "c.ERROR" }, Directory.GetFiles(Common.OutboxLocation).Select(Path.GetFileName));
+        Assert.Equal(new[] { "c.ERROR", "d.ERROR" }, Directory.GetFiles(Common.OutboxLocation).Select(Path.GetFileName).Order());
         Assert.Contains(_fixture.Logger.Errors, e => e.Contains("c.Order"));
+        Assert.Contains(_fixture.Logger.Errors, e => e.Contains("d.Order"));
     }
 
     [Fact]
