@@ -258,7 +258,7 @@ namespace Velvirex.SyncSide
         {
             // Loads and caches the table. Only the "Race" category gets data back, and it is the
             // whole table, not filtered by category.
-            DataTable st = GetStaticDataTable();
+            GetStaticDataTable();
 
             if (category == "Race")
                 return StaticDataTable;
@@ -355,7 +355,7 @@ namespace Velvirex.SyncSide
                 RedoPendingFiles();
                 while (true)
                 {
-                    var files = Directory.GetFiles(Common.OutboxLocation, $"{"*.Order"}");
+                    var files = Directory.GetFiles(Common.OutboxLocation, "*.Order");
                     var pairs = new List<Dictionary<string, dynamic>>();
                     var sent = 0;
                     foreach (var file in files)
@@ -371,7 +371,7 @@ namespace Velvirex.SyncSide
                             // The upload goes from a reshaped copy under the sending name. The
                             // .Order file is only deleted after the server accepts it.
                             StripNotNeeded(jo);
-                            JSON.DumpToFile(newFile, (object)jo);
+                            JSON.DumpToFile(newFile, jo);
                             var response = DataAccess.UploadFile(newFile, Settings.MoveItOrdersInFolder);
 
                             //if everything uploads we can remove the file from the local folder
