@@ -320,18 +320,18 @@ namespace Velvirex.SyncSide
                 string provider = fileParts[4];
                 string environment = fileParts[5];
                 string dateToModify = fileParts[6];
-                string Pi = fileParts[8];
+                string orderKey = fileParts[8];
                 string reportType = fileParts[9];
 
-                string orderId = fileParts[10];
+                string idWithExtension = fileParts[10];
                 // If part 10 has no '.', indexing the split throws. The caller catches that and
                 // marks the file .ISSUE.
-                string uniqueKey = orderId.Split('.')[0];
-                string extension = orderId.Split('.')[1];
+                string uniqueKey = idWithExtension.Split('.')[0];
+                string extension = idWithExtension.Split('.')[1];
                 
              
 
-                string convertedFileName = $"{Pi}.{uniqueKey}.{dateToModify}.{reportType}.{extension}.Pending";
+                string convertedFileName = $"{orderKey}.{uniqueKey}.{dateToModify}.{reportType}.{extension}.Pending";
 
                 return convertedFileName;
             }
@@ -706,7 +706,7 @@ namespace Velvirex.SyncSide
             // The upload file is named with the same pattern as queued orders and is always
             // deleted afterwards, whether the upload succeeds or fails.
             string orderKey = Convert.ToString(slimOrder["Key"]);
-            string jsonFilePath = CreateSendingFileName(orderKey);
+            string orderFilePath = CreateSendingFileName(orderKey);
 
             try
             {
@@ -718,9 +718,9 @@ namespace Velvirex.SyncSide
                 // the declared utf-16.
                 sendingToB2B = sendingToB2B.Replace(" encoding=\"utf-16\"?>", "?>");
 
-                File.WriteAllText(jsonFilePath, sendingToB2B);
+                File.WriteAllText(orderFilePath, sendingToB2B);
 
-                var response = DataAccess.UploadFile(jsonFilePath, Settings.MoveItOrdersInFolder);
+                var response = DataAccess.UploadFile(orderFilePath, Settings.MoveItOrdersInFolder);
                 // A rejected upload throws rather than returning the failed response, so callers
                 // only ever see success.
                 if (!response.IsGood)
@@ -729,7 +729,7 @@ namespace Velvirex.SyncSide
             }
             finally
             {
-                if(File.Exists(jsonFilePath)) File.Delete(jsonFilePath);
+                if(File.Exists(orderFilePath)) File.Delete(orderFilePath);
             }
             
         }

@@ -305,10 +305,10 @@ namespace Velvirex.SyncSide
         /// <summary>
         /// Waits for the server to confirm the deletion, and throws when it fails.
         /// </summary>
-        public void DeleteFile(string serviceJournalKey)
+        public void DeleteFile(string fileId)
         {
             IsOnline(true);
-            Api.DeleteAsync("files/" + serviceJournalKey).GetAwaiter().GetResult();
+            Api.DeleteAsync("files/" + fileId).GetAwaiter().GetResult();
         }
 
         private string GetFolderId(string folderName)

@@ -41,9 +41,9 @@ namespace Velvirex.SyncSide
             {
                 // GetFTPConnection throws rather than returning null, so failures normally take
                 // the catch path.
-                using (var fTp = GetFTPConnection())
+                using (var ftp = GetFTPConnection())
                 {
-                    if (fTp != null)
+                    if (ftp != null)
                     {
                         ErrorMessage = string.Empty;
                         return MessageResponse.IsSuccessful();
