@@ -86,7 +86,7 @@ public class ClientAccessTests
         Assert.Equal(new[] { "InterPartner~CV19_LWP~CLIENT1~short.ISSUE", "ORD9.SPEC9.20261201101500.POS.pdf.Pending" },
             Directory.GetFiles(Common.InboxLocation).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
         Assert.Equal(pdf, File.ReadAllBytes(Path.Combine(Common.InboxLocation, "ORD9.SPEC9.20261201101500.POS.pdf.Pending")));
-        Assert.True(MoveItFixture.WaitFor(() => Directory.GetFiles(_fixture.Folder("ResultsOut")).Length == 0), "the results were not removed from the server");
+        Assert.Empty(Directory.GetFiles(_fixture.Folder("ResultsOut")));
     }
 
     [Fact]

@@ -60,14 +60,6 @@ public sealed class MoveItFixture : IDisposable
             foreach (var file in Directory.GetFiles(folder)) File.Delete(file);
     }
 
-    /// <summary>
-    /// Waits for a condition that another task makes true, such as a delete that is not awaited.
-    /// </summary>
-    public static bool WaitFor(Func<bool> condition)
-    {
-        return SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(10));
-    }
-
     public void Dispose()
     {
         _server.StopAsync().GetAwaiter().GetResult();
